@@ -1,0 +1,6 @@
+namespace QualeLia.Common
+{
+    public class BaseDataTableEntity
+    {
+    }
+}
