@@ -120,10 +120,6 @@ namespace QualeLia.DataRepository.Repositories
             }
         }
 
-        /// <summary>
-        /// Only shgNo is sent to the procedure; blockid is accepted but not passed, so it does not
-        /// narrow the lookup.
-        /// </summary>
         public async Task<SHGDetails> GetSHGDetailsBySHGNo(string shgNo, long blockid)
         {
             try
@@ -132,6 +128,7 @@ namespace QualeLia.DataRepository.Repositories
                 {
                     var parameters = new DynamicParameters();
                     parameters.Add("in_shgno", shgNo);
+                    parameters.Add("in_blockid", blockid);
                     // Returns null when no group matches the number.
                     return await SqlMapper.QueryFirstOrDefaultAsync<SHGDetails>(conn, Procedures.GetSHGDetailsBySHGNo, parameters, commandType: CommandType.StoredProcedure);
                 }
