@@ -11,9 +11,15 @@ public class FairTests
         Db.Attachment(melaId, 1, "a.jpg");
         Db.Attachment(melaId, 1, "b.jpg");
         Db.Attachment(melaId, 2, "rules.pdf");
+        var unpublishedId = Db.Mela(published: false);
+        Db.Attachment(unpublishedId, 1, "a.jpg");
+        var withoutBannerId = Db.Mela();
+        Db.Attachment(withoutBannerId, 2, "rules.pdf");
 
-        var mela = Assert.Single(await Db.Home.GetPublishedMelaDetails(), m => m.MelaId == melaId);
+        var published = await Db.Home.GetPublishedMelaDetails();
+        var mela = Assert.Single(published, m => m.MelaId == melaId);
         Assert.Equal(new[] { "a.jpg", "b.jpg" }, mela.lstMelaBannerImgs.Select(b => b.AttachmentName));
+        Assert.DoesNotContain(published, m => m.MelaId == unpublishedId || m.MelaId == withoutBannerId);
     }
 
     [Fact]
@@ -32,5 +38,6 @@ public class FairTests
         Assert.Equal(3, mela.subCategoryDetailsList.Count);
         Assert.Equal(2, mela.lstMelaBannerImgs.Count);
         Assert.Equal("rules.pdf", Assert.Single(mela.lstMelaDocuments).AttachmentName);
+        Assert.Null(await Db.Home.GetMelaDetailsByMelaId(-1));
     }
 }

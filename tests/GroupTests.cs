@@ -5,12 +5,12 @@ using Xunit;
 public class GroupTests
 {
     [Fact]
-    public async Task GroupIsFoundByItsNumberWithinItsBlock()
+    public async Task GroupIsFoundByItsNumberWithinItsBlockOnly()
     {
         var (shg, _) = Db.Shg(blockId: 7);
 
-        var found = await Db.Home.GetSHGDetailsBySHGNo(shg.SHGNo, 7);
-        Assert.Equal(shg.SHGId, found.SHGId);
+        Assert.Equal(shg.SHGId, (await Db.Home.GetSHGDetailsBySHGNo(shg.SHGNo, 7)).SHGId);
+        Assert.Null(await Db.Home.GetSHGDetailsBySHGNo(shg.SHGNo, 8));
     }
 
     [Fact]

@@ -35,5 +35,41 @@ public class RegistrationTests
         Assert.Equal($"{melaId}-{id}", registration.MelaRegistrationNo);
         Assert.Equal(melaId, registration.melaDetails.MelaId);
         Assert.Equal(1, registration.melaDetails.TotalRegistration);
+        Assert.Null(await Db.Home.GetMelaRegistrationDetailsByMelaRegistrationDetId(-1));
+    }
+
+    [Fact]
+    public async Task RegistrationOutsideTheWindowIsRefusedAndNothingStored()
+    {
+        var melaId = Db.Mela(open: false);
+
+        var response = await Db.Home.AddMelaRegistrationDetails(Db.Registration(melaId, Db.SubCategory(melaId)), Db.Images("p1.jpg"));
+        Assert.Equal(1, response.ErrorCode);
+        Assert.Empty(await Db.Home.GetMelaApplicationDetailsByMelaId(melaId));
+    }
+
+    [Fact]
+    public async Task MemberHoldsOneRegistrationPerFairUntilItIsCancelled()
+    {
+        var melaId = Db.Mela();
+        var registration = Db.Registration(melaId, Db.SubCategory(melaId));
+        var id = await Db.Register(registration);
+
+        Assert.Equal(2, (await Db.Home.AddMelaRegistrationDetails(registration, Db.Images())).ErrorCode);
+        Db.SetStatus(id, "Cancelled");
+        Assert.NotEqual(id, await Db.Register(registration));
+    }
+
+    [Fact]
+    public async Task GivenIdUpdatesThatRegistration()
+    {
+        var melaId = Db.Mela();
+        var registration = Db.Registration(melaId, Db.SubCategory(melaId));
+        var id = await Db.Register(registration);
+        registration.MelaRegistrationDetId = id;
+        registration.ParticipantName = "Renamed";
+
+        Assert.Equal(id, await Db.Register(registration));
+        Assert.Equal("Renamed", Assert.Single(await Db.Home.GetMelaApplicationDetailsByMelaId(melaId)).ParticipantName);
     }
 }

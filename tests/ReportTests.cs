@@ -30,4 +30,16 @@ public class ReportTests
         var row = Assert.Single(await Db.Reports.RPTMelaParticipationDetails(melaId, new DateTime(2030, 5, 10), new DateTime(2030, 5, 11)));
         Assert.Equal(($"{melaId}-{id}", "Applied", new DateTime(2030, 5, 10, 11, 0, 0)), (row.MelaRegistrationNo, row.Status, row.DrawDateTime));
     }
+
+    [Fact]
+    public async Task ParticipationHonoursEachBoundAndLeavesANullBoundOpen()
+    {
+        var melaId = Db.Mela(drawDateTime: "2030-05-10 11:00");
+        await Db.Register(Db.Registration(melaId, Db.SubCategory(melaId)));
+        DateTime before = new(2030, 5, 10, 10, 0, 0), after = new(2030, 5, 10, 12, 0, 0);
+
+        async Task<int> Count(DateTime? from, DateTime? to) => (await Db.Reports.RPTMelaParticipationDetails(melaId, from, to)).Count;
+        Assert.Equal((0, 0), (await Count(after, null), await Count(null, before)));
+        Assert.Equal((1, 1), (await Count(before, null), await Count(null, after)));
+    }
 }
