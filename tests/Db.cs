@@ -19,7 +19,6 @@ static class Db
     static readonly IConfiguration Config = new ConfigurationBuilder()
         .AddInMemoryCollection(new Dictionary<string, string> { ["ConnectionStrings:DefaultConnection"] = ConnectionString })
         .Build();
-    static readonly Random Random = new();
 
     public static HomeRepository Home => new(Config);
     public static ReportRepository Reports => new(Config);
@@ -30,7 +29,7 @@ static class Db
         return conn.ExecuteScalar<T>(sql, args);
     }
 
-    public static long NewNumber() => Random.NextInt64(1_000_000_000, 9_999_999_999);
+    public static long NewNumber() => Random.Shared.NextInt64(1_000_000_000, 9_999_999_999);
 
     /// <summary>A published fair whose registration is open now unless told otherwise.</summary>
     public static long Mela(bool open = true, bool published = true, string drawDateTime = null) => Scalar<long>(
