@@ -1,7 +1,8 @@
 -- Tables, functions and procedures the repositories call, for an empty PostgreSQL database.
 -- Functions return lower-case columns named as the view models' properties (m.* is the fair's
--- columns in table order); a null fair id means every fair. A registration's status is Applied, Selected, Waiting, Not Selected (set
--- by the draw, outside this code) or Cancelled.
+-- columns in table order); in the lists and reports a null fair id means every fair.
+-- A registration's status is Applied, Selected, Waiting, Not Selected (set by the draw,
+-- outside this code) or Cancelled.
 
 CREATE TABLE category (
     categoryid bigserial PRIMARY KEY,
