@@ -42,7 +42,7 @@ namespace QualeLia.DataRepository.Repositories
                         // The procedure returns one row per fair per attachment, so rows are
                         // grouped by MelaId here; attachment type 1 rows become that fair's banner
                         // list.
-                        var bannersByMelaId = modelMelaList.Where(x => x.AttachmentTypeId == Convert.ToInt32(1)).GroupBy(x => x.MelaId).ToDictionary(g => g.Key, g => g.Select(m => new MelaBannerImgs { AttachmentTypeId = m.AttachmentTypeId, AttachmentName = m.AttachmentName, AttachmentPath = m.AttachmentPath }).ToList());
+                        var bannersByMelaId = modelMelaList.Where(x => x.AttachmentTypeId == 1).GroupBy(x => x.MelaId).ToDictionary(g => g.Key, g => g.Select(m => new MelaBannerImgs { AttachmentTypeId = m.AttachmentTypeId, AttachmentName = m.AttachmentName, AttachmentPath = m.AttachmentPath }).ToList());
 
                         // Collapses the repeated rows to the first row per fair and keeps only
                         // fairs that have at least one type 1 attachment, so a published fair with
@@ -101,8 +101,8 @@ namespace QualeLia.DataRepository.Repositories
                         // AttachmentDetailId, since the subcategory join repeats each attachment
                         // once per subcategory. Example: 3 subcategories and 2 banners give 6 rows
                         // but 2 banners.
-                        modelMelaDetails.lstMelaBannerImgs = modelMelaList.Where(x => x.AttachmentTypeId == Convert.ToInt32(1)).DistinctBy(d => d.AttachmentDetailId).Select(m => new MelaBannerImgs { AttachmentTypeId = m.AttachmentTypeId, AttachmentName = m.AttachmentName, AttachmentPath = m.AttachmentPath }).ToList();
-                        modelMelaDetails.lstMelaDocuments = modelMelaList.Where(x => x.AttachmentTypeId == Convert.ToInt32(2)).DistinctBy(d => d.AttachmentDetailId).Select(m => new MelaDocuments { AttachmentTypeId = m.AttachmentTypeId, AttachmentName = m.AttachmentName, AttachmentPath = m.AttachmentPath }).ToList();
+                        modelMelaDetails.lstMelaBannerImgs = modelMelaList.Where(x => x.AttachmentTypeId == 1).DistinctBy(d => d.AttachmentDetailId).Select(m => new MelaBannerImgs { AttachmentTypeId = m.AttachmentTypeId, AttachmentName = m.AttachmentName, AttachmentPath = m.AttachmentPath }).ToList();
+                        modelMelaDetails.lstMelaDocuments = modelMelaList.Where(x => x.AttachmentTypeId == 2).DistinctBy(d => d.AttachmentDetailId).Select(m => new MelaDocuments { AttachmentTypeId = m.AttachmentTypeId, AttachmentName = m.AttachmentName, AttachmentPath = m.AttachmentPath }).ToList();
                     }
                     else
                     {
